@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 
 /// <summary>
 /// The start: loads the escape room and plays the player's commands, one a line, until the input ends.
@@ -8,8 +7,6 @@ public static class Program
 {
     public static void Main()
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Console.WriteLine("Escape room loaded. Commands: click, grab ITEM, release ITEM, put ITEM SOCKET, teleport ANCHOR,");
         Console.WriteLine("move ITEM X Y Z, hit ITEM SPEED, wait SECONDS, show NAME.");
         var room = new Room();

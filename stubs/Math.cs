@@ -133,8 +133,6 @@ namespace UnityEngine
         }
 
         public static Color black => new Color(0f, 0f, 0f, 1f);
-
-        public override string ToString() => FormattableString.Invariant($"RGBA({r:0.000}, {g:0.000}, {b:0.000}, {a:0.000})");
     }
 
     public struct LayerMask
