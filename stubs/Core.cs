@@ -212,12 +212,6 @@ namespace UnityEngine
             base.Deactivate();
             StopCoroutines();
         }
-
-        internal override void Teardown()
-        {
-            base.Teardown();
-            StopCoroutines();
-        }
     }
 
     public class GameObject : Object
