@@ -36,7 +36,9 @@ public class GameStartManager : MonoBehaviour
     /// Skybox is cached before it is cleared so StartSequence can restore the scene's original one.
     /// </summary>
     Material cachedSkybox;
-    ColorAdjustments colorAdjustments; void Awake()
+    ColorAdjustments colorAdjustments;
+
+    void Awake()
     {
         if (!mainCamera) mainCamera = Camera.main;
         cachedSkybox = RenderSettings.skybox;
