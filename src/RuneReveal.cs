@@ -78,17 +78,15 @@ public class RuneReveal : MonoBehaviour
             // the aura returns.
             current = Mathf.MoveTowards(current, 1f, speed);
 
-            float t = current;
-
             // Decal
-            decal.fadeFactor = t * maxOpacity;
+            decal.fadeFactor = current * maxOpacity;
 
             // Light
             if (runeLight)
-                runeLight.intensity = Mathf.Lerp(0f, maxLightIntensity, t);
+                runeLight.intensity = Mathf.Lerp(0f, maxLightIntensity, current);
 
             // ✅ 완료 처리
-            if (!fired && t >= 0.999f)
+            if (!fired && current >= 0.999f)
             {
                 fired = true;
                 revealedPermanent = true;
