@@ -282,9 +282,9 @@ public class CauldronCraftTorch : MonoBehaviour
     IEnumerator CraftSequence()
     {
         // 1) lock sockets
-        socketCrystal.socketActive = false;
         // Sockets are disabled before their items are destroyed so nothing can be reinserted
         // during the sequence.
+        socketCrystal.socketActive = false;
         socketSkull.socketActive = false;
         socketTorch.socketActive = false;
 
